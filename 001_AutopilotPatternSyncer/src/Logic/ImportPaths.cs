@@ -23,9 +23,7 @@ namespace AutopilotPatternSyncer.Logic
 			Mach3 = ValidateMach3Directory(installationPath);
 			if (Mach3)
 			{
-				// Built with "Patterns" while validation checks "PATTERNS"; the two agree only on
-				// a case-insensitive file system such as NTFS.
-				DBLoc = Path.Combine(installationPath, "DATA", "Patterns", "PatDb");
+				DBLoc = Path.Combine(installationPath, "DATA", "PATTERNS", "PatDb");
 			}
 			else
 			{
