@@ -18,12 +18,12 @@ namespace AutopilotPatternSyncer.Logic
 			//Load bitmap and create lockable format
             var i = new Bitmap(jpgPath);
 			var rect = new System.Drawing.Rectangle(0, 0, i.Width, i.Height);
-			// Cloning to 32bpp ARGB fixes the memory layout to four bytes per pixel stored blue,
-			// green, red, alpha.
+			// The clone may keep the source's pixel format, so the bits are locked as 32bpp ARGB
+			// below: four bytes per pixel stored blue, green, red, alpha.
 			var im = (Bitmap)i.Clone(rect, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
 			i.Dispose();
 			
-			BitmapData imData = im.LockBits(rect, ImageLockMode.ReadOnly, im.PixelFormat);
+			BitmapData imData = im.LockBits(rect, ImageLockMode.ReadOnly, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
 			// 8 bits per channel, with alpha, greyscale, not indexed.
 			var imageInfo = new Hjg.Pngcs.ImageInfo(im.Width, im.Height, 8, true, true, false);
 			Hjg.Pngcs.PngWriter writer = Hjg.Pngcs.FileHelper.CreatePngWriter(outputPath, imageInfo, true);
@@ -65,7 +65,7 @@ namespace AutopilotPatternSyncer.Logic
 			var im = (Bitmap)bmp.Clone(rect, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
 			bmp.Dispose();
 
-			BitmapData imData = im.LockBits(rect, ImageLockMode.ReadOnly, im.PixelFormat);
+			BitmapData imData = im.LockBits(rect, ImageLockMode.ReadOnly, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
 			var imageInfo = new Hjg.Pngcs.ImageInfo(im.Width, im.Height, 8, true, true, false);
 			Hjg.Pngcs.PngWriter writer = Hjg.Pngcs.FileHelper.CreatePngWriter(outputPath, imageInfo, true);
 
