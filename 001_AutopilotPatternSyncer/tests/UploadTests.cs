@@ -26,7 +26,6 @@ namespace AutopilotPatternSyncer.Tests
                 RedirectStandardError = true,
                 RedirectStandardOutput = true,
             });
-            _process.ErrorDataReceived += (s, e) => { };
             _process.BeginErrorReadLine();
             _process.BeginOutputReadLine();
             Assert.True(SpinWait.SpinUntil(Accepts, 10000), "the FTP server did not start");

@@ -7,9 +7,7 @@ namespace Microsoft.WindowsAPICodePack.Dialogs
 {
     public enum CommonFileDialogResult
     {
-        None = 0,
         Ok = 1,
-        Cancel = 2,
     }
 
     public abstract class CommonFileDialog
