@@ -56,6 +56,7 @@ namespace AutopilotPatternSyncer.Tests
                 AddPattern(connection, 1, "rose", Encoded());
                 AddPattern(connection, 2, "cat", Encoded());
                 AddPattern(connection, 3, "empty", new byte[0]);
+                AddPattern(connection, 4, "missing", null);
             }
             var output = TestFiles.NewFolder();
 

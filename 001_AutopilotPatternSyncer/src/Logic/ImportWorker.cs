@@ -159,6 +159,8 @@ namespace AutopilotPatternSyncer.Logic
 				var file = Path.Combine(outDirectoryInfo.FullName, fileNameNoExt + ".png");
 				var tc = System.ComponentModel.TypeDescriptor.GetConverter(typeof(System.Drawing.Bitmap));
 
+				// Count(Image) leaves out rows whose image is NULL, so they are skipped uncounted.
+				if (myreader2.IsDBNull(1)) { continue; }
 				var bytes = (byte[])myreader2.GetValue(1);
 
 				// Rows with an empty image get no PNG, so that pattern is left out of tags.txt,
