@@ -89,49 +89,47 @@ namespace AutopilotPatternSyncer
             }
             else
             {
-                System.Windows.Forms.FolderBrowserDialog dialog2 = new System.Windows.Forms.FolderBrowserDialog();
-                var result2 = dialog2.ShowDialog();
-                if (result2 == System.Windows.Forms.DialogResult.OK)
+                System.Windows.Forms.FolderBrowserDialog browserDialog = new System.Windows.Forms.FolderBrowserDialog();
+                var browserResult = browserDialog.ShowDialog();
+                if (browserResult == System.Windows.Forms.DialogResult.OK)
                 {
-                    pathTextBox.Text = dialog2.SelectedPath;
+                    pathTextBox.Text = browserDialog.SelectedPath;
                 }
             }
         }
 
         private void ChoosePathPage_Loaded(object sender, RoutedEventArgs e)
         {
+            string autopilotPath = ImportPaths.GetStandardAutopilotPath();
+            string mach3Path = ImportPaths.GetStandardMach3Path();
+
+            const string messageWithInstallation = "An Autopilot installation was detected at \"{0}\". Press next to use its tag and pattern files, or press browse to manually select an installation folder.";
+            const string messageWithoutInstallation = "\n\nNo Autopilot installation was detected. Press browse to manually select your Autopilot folder.";
+
+            bool autopilotValid = ImportPaths.ValidateAutopilotDirectory(autopilotPath);
+            bool mach3Valid = ImportPaths.ValidateMach3Directory(mach3Path);
+
+            // When both a Mach3 and an Autopilot folder validate, the Mach3 one is offered.
+            if (mach3Valid)
             {
-                string autopilotPath = ImportPaths.GetStandardAutopilotPath();
-                string mach3Path = ImportPaths.GetStandardMach3Path();
-
-                const string messageWithInstallation = "An Autopilot installation was detected at \"{0}\". Press next to use its tag and pattern files, or press browse to manually select an installation folder.";
-                const string messageWithoutInstallation = "\n\nNo Autopilot installation was detected. Press browse to manually select your Autopilot folder.";
-
-                bool BAP = ImportPaths.ValidateAutopilotDirectory(autopilotPath);
-                bool BMac3 = ImportPaths.ValidateMach3Directory(mach3Path);
-
-                // When both a Mach3 and an Autopilot folder validate, the Mach3 one is offered.
-                if (BMac3)
-                {
-                    helpText.Text = string.Format(messageWithInstallation, mach3Path);
-                    pathTextBox.Text = mach3Path;
-                }
-                else if (BAP)
-                {
-                    helpText.Text = string.Format(messageWithInstallation, autopilotPath);
-                    pathTextBox.Text = autopilotPath;
-                }
-                else
-                {
-                    helpText.Text = string.Format(messageWithoutInstallation, mach3Path);
-                    pathTextBox.Text = "";
-                }
-
-                // Validated here explicitly because TextChanged does not fire when the text stays
-                // the same, such as empty to empty. Without this, the button and icon would keep
-                // their designer state.
-                TextboxPathValid = ImportPaths.ValidateAutopilotDirectory(pathTextBox.Text) || ImportPaths.ValidateMach3Directory(pathTextBox.Text);
+                helpText.Text = string.Format(messageWithInstallation, mach3Path);
+                pathTextBox.Text = mach3Path;
             }
+            else if (autopilotValid)
+            {
+                helpText.Text = string.Format(messageWithInstallation, autopilotPath);
+                pathTextBox.Text = autopilotPath;
+            }
+            else
+            {
+                helpText.Text = string.Format(messageWithoutInstallation, mach3Path);
+                pathTextBox.Text = "";
+            }
+
+            // Validated here explicitly because TextChanged does not fire when the text stays
+            // the same, such as empty to empty. Without this, the button and icon would keep
+            // their designer state.
+            TextboxPathValid = ImportPaths.ValidateAutopilotDirectory(pathTextBox.Text) || ImportPaths.ValidateMach3Directory(pathTextBox.Text);
         }
 
         void pathTextBox_TextChanged(object sender, TextChangedEventArgs e)
