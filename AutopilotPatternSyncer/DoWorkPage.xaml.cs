@@ -44,8 +44,8 @@ namespace AutopilotPatternSyncer
         {
             var worker = new ImportWorker();
 
-            worker.ProgressChanged += worker_ProgressChanged;
-            worker.RunWorkerCompleted += worker_RunWorkerCompleted;
+            worker.ProgressChanged += importWorker_ProgressChanged;
+            worker.RunWorkerCompleted += importWorker_RunWorkerCompleted;
 
             worker.RunWorkerAsync(importPaths);
 
@@ -55,7 +55,7 @@ namespace AutopilotPatternSyncer
             _loginInfo = loginInfo;
         }
 
-        private void worker_ProgressChanged(object sender, ProgressChangedEventArgs e)
+        private void importWorker_ProgressChanged(object sender, ProgressChangedEventArgs e)
         {
             var prog = (ImportProgress)e.UserState;
 
@@ -67,7 +67,7 @@ namespace AutopilotPatternSyncer
             progressLabel.Content = prog.ProgressText;
         }
 
-        private void worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        private void importWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             // Error is set before WorkDone, so the subscriber can tell failure from success. On
             // success, WorkDone is raised only when Done is clicked.
@@ -87,16 +87,13 @@ namespace AutopilotPatternSyncer
 
             var worker = new FtpUploadWorker();
 
-            worker.ProgressChanged += worker2_ProgressChanged;
+            worker.ProgressChanged += uploadWorker_ProgressChanged;
 
             try
             {
-                var loginContext = _loginInfo;
-                var paths = _importPaths;
+                var args = new FtpUploadWorkerArgs(_importPaths, _loginInfo);
 
-                var args = new FtpUploadWorkerArgs(paths, loginContext);
-
-                worker.RunWorkerCompleted += worker2_RunWorkerCompleted;
+                worker.RunWorkerCompleted += uploadWorker_RunWorkerCompleted;
                 worker.RunWorkerAsync(args);
             }
             catch (Exception ex)
@@ -105,7 +102,7 @@ namespace AutopilotPatternSyncer
             }
         }
 
-        private void worker2_ProgressChanged(object sender, ProgressChangedEventArgs e)
+        private void uploadWorker_ProgressChanged(object sender, ProgressChangedEventArgs e)
         {
             var prog = e.UserState as FtpProgress;
 
@@ -115,7 +112,7 @@ namespace AutopilotPatternSyncer
             progressLabel.Content = prog.ProgressText;
         }
 
-        private void worker2_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        private void uploadWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             if (e.Error != null)
             {
