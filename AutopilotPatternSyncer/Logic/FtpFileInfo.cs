@@ -53,18 +53,18 @@ namespace AutopilotPatternSyncer.Logic
         /// <param name="lsLine"></param>
         public FtpFileInfo(string lsLine)
         {
-            var pattern = lsregex.Match(lsLine);
-            if (pattern.Success)
+            var match = lsregex.Match(lsLine);
+            if (match.Success)
             {
-                var dirindicator = pattern.Groups;
+                var groups = match.Groups;
                 // Only "d" or "-" can reach here, so the lookup cannot miss.
-                this.ObjectType = new Dictionary<string, ObjectType>() { { "d", ObjectType.Directory }, { "-", ObjectType.File } }[dirindicator[1].Value];
-                this.Permissions = dirindicator[2].Value.ToArray();
+                this.ObjectType = new Dictionary<string, ObjectType>() { { "d", ObjectType.Directory }, { "-", ObjectType.File } }[groups[1].Value];
+                this.Permissions = groups[2].Value.ToArray();
                 // A size above int.MaxValue makes Convert.ToInt32 throw OverflowException.
-                this.FileSize = Convert.ToInt32(dirindicator[3].Value);
-                this.Date = dirindicator[4].Value;
-                this.Time = dirindicator[5].Value;
-                this.Name = dirindicator[6].Value;
+                this.FileSize = Convert.ToInt32(groups[3].Value);
+                this.Date = groups[4].Value;
+                this.Time = groups[5].Value;
+                this.Name = groups[6].Value;
             }
             else
                 throw new ArgumentException(string.Format("Ftp response string line must match UNIX's ls format: {0}", lsLine));

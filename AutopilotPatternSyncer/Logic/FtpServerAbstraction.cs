@@ -190,9 +190,9 @@ namespace AutopilotPatternSyncer.Logic
             {
                 using (StreamReader textReader = new StreamReader(response.GetResponseStream()))
                 {
-                    string responseStrang = textReader.ReadToEnd();
+                    string responseString = textReader.ReadToEnd();
 
-                    list = FtpFileInfo.ListFromUnixLs(responseStrang);
+                    list = FtpFileInfo.ListFromUnixLs(responseString);
                 }
             }
 
@@ -237,7 +237,6 @@ namespace AutopilotPatternSyncer.Logic
                 Console.WriteLine(resp.StatusCode);
                 Console.WriteLine(resp.StatusDescription);
             }
-            return;
         }
 
         public void UploadFile(string localFullName, string relativeServerPath)
@@ -275,8 +274,6 @@ namespace AutopilotPatternSyncer.Logic
                 Console.WriteLine(resp.StatusCode);
                 Console.WriteLine(resp.StatusDescription);
             }
-
-            return;
         }
 
         public void UploadLocalDirectoryContents(DirectoryInfo localDir, string remoteDir)
