@@ -121,12 +121,12 @@ namespace AutopilotPatternSyncer.Logic
 			_dbConnection = new SqliteConnection("Data Source= " + importPaths.DBLoc + ";Version=3;");
 			_dbConnection.Open();
 
-			SqliteCommand mycommand = new SqliteCommand("Select Count(*) From  TagDB", _dbConnection);
-			SqliteCommand mycommand2 = new SqliteCommand("Select Count(Image) From  PatternDB", _dbConnection);
+			SqliteCommand tagCountCommand = new SqliteCommand("Select Count(*) From  TagDB", _dbConnection);
+			SqliteCommand imageCountCommand = new SqliteCommand("Select Count(Image) From  PatternDB", _dbConnection);
 
 			// SQLite returns COUNT as a 64-bit integer; the cast to int assumes counts fit.
-			var totalTags = (long)mycommand.ExecuteScalar();
-			var totalThumbs = (long)mycommand2.ExecuteScalar();
+			var totalTags = (long)tagCountCommand.ExecuteScalar();
+			var totalThumbs = (long)imageCountCommand.ExecuteScalar();
 
 			_progress = new ImportProgress((int)totalTags, (int)totalThumbs, 0, 0, "");
 			ReportProgress(_progress.CalculatePercent(), _progress);
@@ -149,19 +149,19 @@ namespace AutopilotPatternSyncer.Logic
 			DirectoryInfo outDirectoryInfo = new DirectoryInfo(importPaths.Out);
 			
 
-			SqliteCommand mycommand2 = new SqliteCommand("Select Pattern, Image From PatternDB", _dbConnection);
-			SqliteDataReader myreader2 = mycommand2.ExecuteReader();
-			while (myreader2.Read())
+			SqliteCommand command = new SqliteCommand("Select Pattern, Image From PatternDB", _dbConnection);
+			SqliteDataReader reader = command.ExecuteReader();
+			while (reader.Read())
 			{
 				if (CancellationPending) { return; }
-				string fileNameNoExt = myreader2.GetString(0);
+				string fileNameNoExt = reader.GetString(0);
 				// The Pattern column value is used directly as the file name.
 				var file = Path.Combine(outDirectoryInfo.FullName, fileNameNoExt + ".png");
 				var tc = System.ComponentModel.TypeDescriptor.GetConverter(typeof(System.Drawing.Bitmap));
 
 				// Count(Image) leaves out rows whose image is NULL, so they are skipped uncounted.
-				if (myreader2.IsDBNull(1)) { continue; }
-				var bytes = (byte[])myreader2.GetValue(1);
+				if (reader.IsDBNull(1)) { continue; }
+				var bytes = (byte[])reader.GetValue(1);
 
 				// Rows with an empty image get no PNG, so that pattern is left out of tags.txt,
 				// yet the row still counts toward progress.
@@ -184,14 +184,14 @@ namespace AutopilotPatternSyncer.Logic
 
 			// Yields one row per pattern-tag pair, so the tag total counts TagDB rows rather than
 			// these joined pairs.
-			SqliteCommand mycommand2 = new SqliteCommand("Select PatternDB.Pattern, TagDB.Name From PatternDB, TagDB, Pat2Tag WHERE PatternDB.ID == Pat2Tag.PatID AND Pat2Tag.TagID == TagDB.ID", _dbConnection);
-			SqliteDataReader myreader2 = mycommand2.ExecuteReader();
+			SqliteCommand command = new SqliteCommand("Select PatternDB.Pattern, TagDB.Name From PatternDB, TagDB, Pat2Tag WHERE PatternDB.ID == Pat2Tag.PatID AND Pat2Tag.TagID == TagDB.ID", _dbConnection);
+			SqliteDataReader reader = command.ExecuteReader();
 			TagConsolidator tagConsolidator = new TagConsolidator();
 			tagConsolidator.InitializeWithPngDirectory(importPaths.Out);
-			while (myreader2.Read())
+			while (reader.Read())
 			{
 				if(CancellationPending) { break; }
-				tagConsolidator.AddTagExplicit(myreader2.GetString(0), myreader2.GetString(1));
+				tagConsolidator.AddTagExplicit(reader.GetString(0), reader.GetString(1));
 				_progress = _progress.WithProcessedTagsCount(_progress.ProcessedTagsCount + 1);
 				ReportProgress(_progress.CalculatePercent(), _progress);
 			}
