@@ -14,7 +14,7 @@ namespace AutopilotPatternSyncer
         /// </summary>
         public string ErrorText
         {
-            get { return errorLabel.Text.ToString(); }
+            get { return errorLabel.Text; }
             set { errorLabel.Text = value; }
         }
 

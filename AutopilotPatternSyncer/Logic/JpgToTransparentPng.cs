@@ -16,12 +16,12 @@ namespace AutopilotPatternSyncer.Logic
 		public unsafe static void Convert(string jpgPath, string outputPath)
 		{
 			//Load bitmap and create lockable format
-            var i = new Bitmap(jpgPath);
-			var rect = new System.Drawing.Rectangle(0, 0, i.Width, i.Height);
+            var jpg = new Bitmap(jpgPath);
+			var rect = new System.Drawing.Rectangle(0, 0, jpg.Width, jpg.Height);
 			// The clone may keep the source's pixel format, so the bits are locked as 32bpp ARGB
 			// below: four bytes per pixel stored blue, green, red, alpha.
-			var im = (Bitmap)i.Clone(rect, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
-			i.Dispose();
+			var im = jpg.Clone(rect, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+			jpg.Dispose();
 			
 			BitmapData imData = im.LockBits(rect, ImageLockMode.ReadOnly, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
 			// 8 bits per channel, with alpha, greyscale, not indexed.
@@ -62,7 +62,7 @@ namespace AutopilotPatternSyncer.Logic
 			//Create lockable format
 			var rect = new System.Drawing.Rectangle(0, 0, bmp.Width, bmp.Height);
 			// The passed bitmap is disposed here, so the caller must not use it afterwards.
-			var im = (Bitmap)bmp.Clone(rect, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+			var im = bmp.Clone(rect, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
 			bmp.Dispose();
 
 			BitmapData imData = im.LockBits(rect, ImageLockMode.ReadOnly, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
