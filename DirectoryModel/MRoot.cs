@@ -19,13 +19,13 @@ namespace DirectoryModel
         public string Name { get; private set; }
 
         /// <summary>
-        /// Gets a read-only list of the Pdirs directly contained
+        /// Gets a read-only list of the MDirs directly contained
         /// within this directory.
         /// </summary>
         public IReadOnlyList<MDir> Subdirs { get; private set; }
 
         /// <summary>
-        /// Gets a read-only list of the PFiles directly contained
+        /// Gets a read-only list of the MFiles directly contained
         /// within this directory.
         /// </summary>
         public IReadOnlyList<MFile> Subfiles { get; private set; }
